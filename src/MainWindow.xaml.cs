@@ -138,8 +138,8 @@ namespace OxyPlotDemo
                 if (dateDialog.DateSelected == true)
                 {
                     // This stays set through the load and the picker updates below, so none of
-                    // those changes fire a zoom. If the load fails, the early return leaves it
-                    // true.
+                    // those changes fire a zoom. If the load fails, it is cleared before the
+                    // early return.
                     currentlyMoving = true;
                     try
                     {
@@ -152,6 +152,7 @@ namespace OxyPlotDemo
                         MessageBoxButton button = MessageBoxButton.OK;
                         MessageBoxImage icon = MessageBoxImage.Error;
                         MessageBox.Show(message, caption, button, icon);
+                        currentlyMoving = false;
                         return;
                     }
                     Console.WriteLine(filename);
@@ -308,13 +309,13 @@ namespace OxyPlotDemo
                 // The variable names don't match their fields: endhour holds days, endsec holds
                 // hours and endmin holds minutes, and the init* names follow the same pattern.
                 bool success = Int32.TryParse(endts.Text, out endhour);
-                success |= Int32.TryParse(endtsh.Text, out endsec);
-                success |= Int32.TryParse(endtsm.Text, out endmin);
-                success |= Int32.TryParse(inittsm.Text, out inithour);
-                success |= Int32.TryParse(inittsh.Text, out initsec);
-                success |= Int32.TryParse(initts.Text, out initmin);
-                // success is OR-combined, so this bails out only when all six fields fail to
-                // parse.
+                success &= Int32.TryParse(endtsh.Text, out endsec);
+                success &= Int32.TryParse(endtsm.Text, out endmin);
+                success &= Int32.TryParse(inittsm.Text, out inithour);
+                success &= Int32.TryParse(inittsh.Text, out initsec);
+                success &= Int32.TryParse(initts.Text, out initmin);
+                // success is AND-combined, so any of the six fields that fails to parse stops the
+                // zoom.
                 if (!success)
                 {
                     return;
