@@ -40,7 +40,7 @@ namespace AC.AvalonControlsLibrary.Controls
         public DateTimePicker()
         {
             textBox.MinWidth = 140;
-            textBox.Text = DateTimeSelected.ToString(Format, CultureInfo.CurrentCulture);
+            ShowValue();
             textBox.LostFocus += (sender, e) => TakeText();
             textBox.KeyDown += (sender, e) =>
             {
@@ -71,13 +71,18 @@ namespace AC.AvalonControlsLibrary.Controls
             {
                 DateTimeSelected = typed;
             }
+            ShowValue();
+        }
+
+        private void ShowValue()
+        {
             textBox.Text = DateTimeSelected.ToString(Format, CultureInfo.CurrentCulture);
         }
 
         private static void OnDateTimeSelectedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             DateTimePicker picker = (DateTimePicker)d;
-            picker.textBox.Text = picker.DateTimeSelected.ToString(Format, CultureInfo.CurrentCulture);
+            picker.ShowValue();
             picker.RaiseEvent(new DateTimeSelectedChangedRoutedEventArgs(SelectedDateTimeChangedEvent, (DateTime)e.OldValue, (DateTime)e.NewValue));
         }
     }
