@@ -131,10 +131,6 @@ namespace OxyPlotDemo
                 {
                     return;
                 }
-                // The format must be set before LoadData, since it decides whether times are shown
-                // as absolute dates or as offsets.
-                viewModel.SetStringFormat(dateDialog.DateSelected);
-                dateSelected = dateDialog.DateSelected;
                 if (dateDialog.DateSelected == true)
                 {
                     // This stays set through the load and the picker updates below, so none of
@@ -225,7 +221,10 @@ namespace OxyPlotDemo
                     enddt.IsEnabled = false;
                 }
                 // This runs only after a successful load, since both failure branches return
-                // first.
+                // first, so a failed load keeps the shown file's format and mode. The mode is set
+                // before enable_selector, whose slider reset fills the inputs of that mode.
+                viewModel.SetStringFormat(dateDialog.DateSelected);
+                dateSelected = dateDialog.DateSelected;
                 enable_selector();
                 current_file_label.Text = "Current file: " + filename;
                 maxmin1.Text = "Max="+viewModel.v12max.ToString()  + ", Min=" + viewModel.v12min.ToString();
@@ -373,7 +372,9 @@ namespace OxyPlotDemo
             {
                 if (lbTodoList.SelectedItem != null)
                 {
-                    TodoItem selected = lbTodoList.SelectedItem as TodoItem;
+                    TodoItem fault = lbTodoList.SelectedItem as TodoItem;
+                    // The padding is worked out on a copy, so the fault keeps its own times.
+                    TodoItem selected = new TodoItem { start_ts = fault.start_ts, end_ts = fault.end_ts };
                     TimeSpan dt_diff = selected.end_ts;
                     // A fault starting and ending in the same minute is widened by one minute on
                     // each side.
