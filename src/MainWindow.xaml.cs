@@ -304,15 +304,13 @@ namespace OxyPlotDemo
             {
                 TimeSpan timeIn;
                 TimeSpan timeEnd;
-                int initmin, initsec, inithour, endmin, endsec, endhour;
-                // The variable names don't match their fields: endhour holds days, endsec holds
-                // hours and endmin holds minutes, and the init* names follow the same pattern.
-                bool success = Int32.TryParse(endts.Text, out endhour);
-                success &= Int32.TryParse(endtsh.Text, out endsec);
-                success &= Int32.TryParse(endtsm.Text, out endmin);
-                success &= Int32.TryParse(inittsm.Text, out inithour);
-                success &= Int32.TryParse(inittsh.Text, out initsec);
-                success &= Int32.TryParse(initts.Text, out initmin);
+                int initdays, inithours, initmins, enddays, endhours, endmins;
+                bool success = Int32.TryParse(endts.Text, out enddays);
+                success &= Int32.TryParse(endtsh.Text, out endhours);
+                success &= Int32.TryParse(endtsm.Text, out endmins);
+                success &= Int32.TryParse(inittsm.Text, out initmins);
+                success &= Int32.TryParse(inittsh.Text, out inithours);
+                success &= Int32.TryParse(initts.Text, out initdays);
                 // success is AND-combined, so any of the six fields that fails to parse stops the
                 // zoom.
                 if (!success)
@@ -320,23 +318,22 @@ namespace OxyPlotDemo
                     return;
                 }
                 // Hours must be 0-23 and minutes 0-59; the day field has no range check.
-                if (endsec >= 24 || endsec < 0 || endmin >= 60 || endmin < 0)
+                if (endhours >= 24 || endhours < 0 || endmins >= 60 || endmins < 0)
                 {
                     return;
                 }
-                if (initsec >= 24 || initsec < 0 || inithour >= 60 || inithour < 0)
+                if (inithours >= 24 || inithours < 0 || initmins >= 60 || initmins < 0)
                 {
                     return;
                 }
 
-                // timeIn is built from the end fields and timeEnd from the start fields. The check
-                // below therefore zooms only when start is strictly before end, e.g. day 0 10:00
-                // to day 1 02:00.
-                timeIn  = new TimeSpan(endhour, endsec, endmin, 0);
-                timeEnd = new TimeSpan(initmin, initsec, inithour, 0);
-                if (timeEnd < timeIn)
+                // The zoom happens only when start is strictly before end, e.g. day 0 10:00 to
+                // day 1 02:00.
+                timeIn = new TimeSpan(initdays, inithours, initmins, 0);
+                timeEnd = new TimeSpan(enddays, endhours, endmins, 0);
+                if (timeIn < timeEnd)
                 {
-                    long[] vals = viewModel.zoomFromDays(timeEnd, timeIn);
+                    long[] vals = viewModel.zoomFromDays(timeIn, timeEnd);
                     changeFromInput = true;
                     rselement.SetSelectedRange(vals[0], vals[1]);
                     changeFromInput = false;
