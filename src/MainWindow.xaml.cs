@@ -14,7 +14,7 @@ namespace OxyPlotDemo
         /// Holds the loaded log's data, zoom state, max/min values and fault list; it is also the
         /// DataContext, so bindings read from the same instance.
         /// </summary>
-        private OxyPlotDemo.ViewModels.MainWindowModel viewModel;
+        private MainWindowModel viewModel;
         /// <summary>
         /// While true, the date pickers and day/hour/minute boxes ignore their change events, so
         /// values written from code don't trigger another zoom.
@@ -177,8 +177,6 @@ namespace OxyPlotDemo
                     // suppressed.
                     initdt.DateTimeSelected = viewModel.firstDate;
                     enddt.DateTimeSelected = viewModel.enddate;
-                    DateTimePicker dt;
-                    dt = new DateTimePicker();
                     currentlyMoving = false;
 
                     
