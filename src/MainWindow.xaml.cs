@@ -346,8 +346,7 @@ namespace OxyPlotDemo
                 if (lbTodoList.SelectedItem != null)
                 {
                     TodoItem selected = lbTodoList.SelectedItem as TodoItem;
-                    DateTime dt_diff = selected.end_dt;
-                    TimeSpan diff = dt_diff.Subtract(selected.start_dt);
+                    TimeSpan diff = selected.end_dt.Subtract(selected.start_dt);
                     // The view is padded around the fault by a tenth of its length, with at least
                     // 2 minutes. For a 60-minute fault that is 6 minutes before and 3 after.
                     int mins_to_add = (int)diff.TotalMinutes / 10;
@@ -360,7 +359,7 @@ namespace OxyPlotDemo
                     // afterwards fires one comparison and zoom using both new values.
                     enddt.DateTimeSelected = selected.end_dt.AddMinutes(mins_to_add / 2);
                     currentlyMoving = false;
-                    initdt.DateTimeSelected = selected.start_dt.AddMinutes(-1*mins_to_add);
+                    initdt.DateTimeSelected = selected.start_dt.AddMinutes(-mins_to_add);
                 } 
             }
             else
@@ -370,10 +369,9 @@ namespace OxyPlotDemo
                     TodoItem fault = lbTodoList.SelectedItem as TodoItem;
                     // The padding is worked out on a copy, so the fault keeps its own times.
                     TodoItem selected = new TodoItem { start_ts = fault.start_ts, end_ts = fault.end_ts };
-                    TimeSpan dt_diff = selected.end_ts;
                     // A fault starting and ending in the same minute is widened by one minute on
                     // each side.
-                    if ((int)dt_diff.TotalMinutes == (int)selected.start_ts.TotalMinutes)
+                    if ((int)selected.end_ts.TotalMinutes == (int)selected.start_ts.TotalMinutes)
                     {
                         selected.end_ts = selected.end_ts.Add(new TimeSpan(0, 1, 0));
                         selected.start_ts = selected.start_ts.Subtract(new TimeSpan(0, 1, 0));
